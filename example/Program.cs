@@ -71,7 +71,8 @@ public static class Program
                     for (float end = table.engine.time + number; table.engine.time < end;)
                     {
                         table.engine.Frame();
-                        if (table.ToString() != shown) Console.WriteLine($"{table.engine.time,8:F2}s  {shown = table.ToString()}");
+                        var now = table.ToString();
+                        if (now != shown) Console.WriteLine($"{table.engine.time,8:F2}s  {shown = now}");
                     }
                     break;
                 case ("prevent", "on" or "off"): table.prevention.isOn = words[1] == "on"; break;
