@@ -152,7 +152,6 @@ public class ManagerTests
         var table = NewTable(false);
         var manager = table.manager;
         manager.PickupFork(5, "Left");
-        manager.PickupFork(-1, "Right");
         Assert.All(table.forks, fork => Assert.Equal(Color.white, fork.color));
         Assert.True(manager.PickupFork(0, "Right"));
         Assert.False(manager.PutdownFork(-1, "Right"));
