@@ -178,7 +178,7 @@ public class Manager : MonoBehaviour
 		switch (plate) 
 		{
             case 0:
-			    forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate ;
+			    forkTest = (afork == "Left") ? plate + 1 : plate;
 			    // A fork that is not white is held by someone, possibly this same diner, so asking
 			    // again for a fork already held also returns false.
 			    if (forks [forkTest].color != Color.white)
@@ -187,21 +187,21 @@ public class Manager : MonoBehaviour
 			    	forks [forkTest].color = plates [plate].color;
                 break;
             case 1:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
                 if (forks [forkTest].color != Color.white)
                     return false;
                 else
                     forks [forkTest].color = plates [plate].color;
                 break;
             case 2:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
                 if (forks [forkTest].color != Color.white)
                     return false;
                 else
                     forks [forkTest].color = plates [plate].color;
                 break;
             case 3:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
                 if (forks [forkTest].color != Color.white)
                     return false;
                 else
@@ -209,7 +209,7 @@ public class Manager : MonoBehaviour
                 break;
             case 4:
 					// Diner 4's left fork is fork 0, the same wrap as in CanEat.
-					forkTest = (afork == "Left") ? forkTest = 0 : forkTest = plate;
+					forkTest = (afork == "Left") ? 0 : plate;
 
 				//Therefore fork 1 for philosopher 5 isnt create error because it glitched back to 0 instead of 5!
 				if (forks [forkTest].color != Color.white)
@@ -240,7 +240,7 @@ public class Manager : MonoBehaviour
 		switch (plate) 
 		{
             case 0:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
 
                 // Only the owner can release a fork. A call for a fork this diner does not hold
                 // changes nothing and returns false.
@@ -252,7 +252,7 @@ public class Manager : MonoBehaviour
                 else
                     return false;
             case 1:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
                 if (forks[forkTest].color == plates[plate].color)
                 {
                 	forks[forkTest].color = Color.white;
@@ -261,7 +261,7 @@ public class Manager : MonoBehaviour
                 else
                 	return false;
             case 2:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
                 if (forks[forkTest].color == plates[plate].color)
                 {
                 	forks[forkTest].color = Color.white;
@@ -270,7 +270,7 @@ public class Manager : MonoBehaviour
                 else
                 	return false;
             case 3:
-                forkTest = (afork == "Left") ? forkTest = plate + 1 : forkTest = plate;
+                forkTest = (afork == "Left") ? plate + 1 : plate;
                 if (forks[forkTest].color == plates[plate].color)
                 {
                 	forks[forkTest].color = Color.white;
@@ -280,7 +280,7 @@ public class Manager : MonoBehaviour
                 	return false;
             case 4:	//Philosopher #5 got an issue with his left fork's state since it glitches using forkTest - 1
                 // Same wrap as in PickupFork: diner 4's left fork is fork 0.
-                forkTest = (afork == "Left") ? forkTest = 0 : forkTest = plate;
+                forkTest = (afork == "Left") ? 0 : plate;
 				if (forks [forkTest].color == plates [plate].color)
 				{
 					forks [forkTest].color = Color.white;
